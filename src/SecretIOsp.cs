@@ -329,7 +329,7 @@ namespace PassWordManager
             }
             try
             {
-                bw.Write(KEYVALEnd);
+                bw.Write((char)(GetNum(0) + KEYVALEnd));//按读取时的解码方式写入结束符
             }
             catch (Exception)
             {
