@@ -14,6 +14,9 @@ namespace PassWordManager.Tests
             return Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
         }
 
+        /// <summary>
+        /// 生成一个账号密码数据包
+        /// </summary>
         private static SecretAP AP(string account, string tip, string passWord)
         {
             SecretAP ap = new SecretAP();
@@ -23,6 +26,9 @@ namespace PassWordManager.Tests
             return ap;
         }
 
+        /// <summary>
+        /// 生成一个App及其账号密码数据包
+        /// </summary>
         private static SecretKV KV(string key, params SecretAP[] aps)
         {
             SecretKV kv = new SecretKV();
@@ -31,12 +37,23 @@ namespace PassWordManager.Tests
             return kv;
         }
 
+        /// <summary>
+        /// 生成一个保险箱
+        /// </summary>
         private static SecretM Vault(string pwd, params SecretKV[] kvs)
         {
             SecretM sm = new SecretM();
             sm.PWD = pwd;
             sm.KV = new List<SecretKV>(kvs);
             return sm;
+        }
+
+        /// <summary>
+        /// 将一个App中的所有账号以“账号|描述|密码”的形式列出
+        /// </summary>
+        private static List<string> Lines(SecretKV kv)
+        {
+            return kv.VAL.ConvertAll(ap => ap.Account + "|" + ap.Tip + "|" + ap.PassWord);
         }
 
         [Fact]
@@ -54,10 +71,8 @@ namespace PassWordManager.Tests
             SecretM sm = reader.ReadSecret();
             Assert.Equal("abc123", sm.PWD);
             Assert.Equal(new[] { "QQ", "微信" }, sm.KV.ConvertAll(kv => kv.KEY));
-            Assert.Equal(new[] { "u1|main|secret-p1", "u2|小号|secret-p2" },
-                sm.KV[0].VAL.ConvertAll(ap => ap.Account + "|" + ap.Tip + "|" + ap.PassWord));
-            Assert.Equal(new[] { "w||secret-pw" },
-                sm.KV[1].VAL.ConvertAll(ap => ap.Account + "|" + ap.Tip + "|" + ap.PassWord));
+            Assert.Equal(new[] { "u1|main|secret-p1", "u2|小号|secret-p2" }, Lines(sm.KV[0]));
+            Assert.Equal(new[] { "w||secret-pw" }, Lines(sm.KV[1]));
 
             string raw = File.ReadAllText(path);
             Assert.DoesNotContain("abc123", raw);
@@ -93,8 +108,7 @@ namespace PassWordManager.Tests
             sm.AddKV(KV("微信", AP("w", "", "pw")));
 
             Assert.Equal(2, sm.KV.Count);
-            Assert.Equal(new[] { "u1|main|new", "u1|小号|p2" },
-                sm.KV[0].VAL.ConvertAll(ap => ap.Account + "|" + ap.Tip + "|" + ap.PassWord));
+            Assert.Equal(new[] { "u1|main|new", "u1|小号|p2" }, Lines(sm.KV[0]));
         }
     }
 }
