@@ -85,7 +85,7 @@ namespace PassWordManager
             {
                 try
                 {
-                    num = (char)Math.Abs(GetNum(++i)-br.ReadChar());
+                    num = (char)(GetNum(++i)-br.ReadChar());
                 }
                 catch (Exception)
                 {
@@ -99,7 +99,7 @@ namespace PassWordManager
                         strTemp += num.ToString();
                         try
                         {
-                            num = (char)Math.Abs(br.ReadChar() - GetNumZh(++i));
+                            num = (char)(br.ReadChar() - GetNumZh(++i));
                         }
                         catch (Exception)
                         {
@@ -121,7 +121,7 @@ namespace PassWordManager
                         strTemp += num.ToString();
                         try
                         {
-                            num = (char)Math.Abs(br.ReadChar() - GetNumZh(++i));
+                            num = (char)(br.ReadChar() - GetNumZh(++i));
                         }
                         catch (Exception)
                         {
@@ -152,6 +152,7 @@ namespace PassWordManager
             bool IsKey = true;
             bool IsNew = true;
             int App_Num = 0;
+            SecretKV Same = null;//与当前App同名的已读App
             SC.KV = new List<SecretKV>();
             int length, k;
             foreach (string i2 in Lst)
@@ -167,6 +168,7 @@ namespace PassWordManager
                         if (sk.KEY == i2)
                         {
                             IsNew = false;
+                            Same = sk;
                             break;
                         }
                     }
@@ -181,7 +183,7 @@ namespace PassWordManager
                 {
                     if (!IsNew)
                     {
-                        App_Num--;
+                        SC.KV.Add(new SecretKV());//同名App的账号先读入新的数据包，再逐个并入已读的同名App
                     }
                     Lst1 = i2.Trim(NumEnd).Split(NumEnd);
                     length=Lst1.Length;
@@ -193,6 +195,11 @@ namespace PassWordManager
                         SC.KV[App_Num].VAL[k].Account = Lst2[0];
                         SC.KV[App_Num].VAL[k].Tip = Lst2[1];
                         SC.KV[App_Num].VAL[k].PassWord = Lst2[2];
+                    }
+                    if (!IsNew)
+                    {
+                        SC.KV[App_Num].VAL.ForEach(Same.AddAP);
+                        SC.KV.RemoveAt(App_Num--);
                     }
                     App_Num++;
                     IsKey = true;
@@ -219,7 +226,7 @@ namespace PassWordManager
             BinaryWriter bw;
             try
             {
-                bw = new BinaryWriter(new FileStream(FilePath, FileMode.OpenOrCreate));
+                bw = new BinaryWriter(new FileStream(FilePath, FileMode.Create));
             }
             catch (IOException)
             {
@@ -329,7 +336,7 @@ namespace PassWordManager
             }
             try
             {
-                bw.Write((char)(GetNum(0) + KEYVALEnd));//按读取时的解码方式写入结束符
+                bw.Write((char)(GetNum(0) - KEYVALEnd));//按读取时的解码方式写入结束符
             }
             catch (Exception)
             {

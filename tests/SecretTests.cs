@@ -64,15 +64,18 @@ namespace PassWordManager.Tests
             io.SetFilePath(path);
             Assert.True(io.WriteSecret(Vault("abc123",
                 KV("QQ", AP("u1", "main", "secret-p1"), AP("u2", "小号", "secret-p2")),
-                KV("微信", AP("w", "", "secret-pw")))));
+                KV("微信", AP("w", "", "secret-pw")),
+                KV("邮箱：工作", AP("张三", "备用，勿删", "密码-3")))));
 
             SecretIOsp reader = new SecretIOsp();
             reader.SetFilePath(path);
             SecretM sm = reader.ReadSecret();
             Assert.Equal("abc123", sm.PWD);
-            Assert.Equal(new[] { "QQ", "微信" }, sm.KV.ConvertAll(kv => kv.KEY));
+            Assert.Equal(new[] { "QQ", "微信", "邮箱：工作" }, sm.KV.ConvertAll(kv => kv.KEY));
             Assert.Equal(new[] { "u1|main|secret-p1", "u2|小号|secret-p2" }, Lines(sm.KV[0]));
             Assert.Equal(new[] { "w||secret-pw" }, Lines(sm.KV[1]));
+            //中文的账号、密码与含全角标点的App名称、描述也原样读回
+            Assert.Equal(new[] { "张三|备用，勿删|密码-3" }, Lines(sm.KV[2]));
 
             string raw = File.ReadAllText(path);
             Assert.DoesNotContain("abc123", raw);
@@ -81,7 +84,7 @@ namespace PassWordManager.Tests
         }
 
         [Fact]
-        public void 读写自身的分支_新文件_空口令_短数据覆盖长数据()
+        public void 读写自身的分支_新文件_空口令_短数据覆盖长数据_同名App合并()
         {
             string path = NewPath();
             SecretIOsp io = new SecretIOsp();
@@ -92,10 +95,19 @@ namespace PassWordManager.Tests
             Assert.False(io.WriteSecret(Vault("")));
             //较短的保险箱写在较长的之上，只读回较短的
             Assert.True(io.WriteSecret(Vault("a-long-password", KV("QQ", AP("u1", "main", "p1")))));
+            long longLength = new FileInfo(path).Length;
             Assert.True(io.WriteSecret(Vault("pw")));
             SecretM sm = io.ReadSecret();
             Assert.Equal("pw", sm.PWD);
             Assert.Empty(sm.KV);
+            //写入时先清空原文本，不留下旧数据
+            Assert.True(new FileInfo(path).Length < longLength);
+            //文件中同名的App读回时其账号并入同一个App，不覆盖其他App
+            Assert.True(io.WriteSecret(Vault("pw", KV("QQ", AP("u1", "main", "p1")), KV("微信", AP("w", "", "pw")), KV("QQ", AP("u2", "", "p2")))));
+            sm = io.ReadSecret();
+            Assert.Equal(new[] { "QQ", "微信" }, sm.KV.ConvertAll(kv => kv.KEY));
+            Assert.Equal(new[] { "u1|main|p1", "u2||p2" }, Lines(sm.KV[0]));
+            Assert.Equal(new[] { "w||pw" }, Lines(sm.KV[1]));
             File.Delete(path);
         }
 
