@@ -26,8 +26,8 @@ namespace PassWordManager
         public TextEditor(double L,double T, string text, Object obj, bool isMultiLine = true)
         {
             InitializeComponent();
-            Top = T + ( 250);
-            Left = L + (150);
+            Top = T + 250;
+            Left = L + 150;
             Editor.Text = text;
             InputCountBar.Content = text.Length + "/60 字";
             OBJ = obj;
