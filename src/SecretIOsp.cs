@@ -9,10 +9,9 @@ namespace PassWordManager
         private const char NumEnd = 'ʛ';            //单项数据结束符
         private const char KEYVALEnd = 'ﴡ';         //全部数据结束符
         private const char KEYCharStart = 'ʡ';      //App名称开始符
-        private const char DATASSCharEnd = '䷿';    //App名称结束符
+        private const char KEYCharEnd = '䷿';       //App名称结束符
         private const char DataCharStart = 'ʟ';     //账号结束、描述开始符
-        private const char KEYCharEnd = '龦';       //读取描述时的结束符
-        private const char DataCharEnd = '龦';      //写入描述时的结束符
+        private const char DataCharEnd = '龦';      //描述结束符
 
         private string FilePath = "";//数据内容存放的路径
 
@@ -94,7 +93,7 @@ namespace PassWordManager
 
                 if (KEYCharStart.Equals(num))
                 {
-                    while (!DATASSCharEnd.Equals(num))
+                    while (!KEYCharEnd.Equals(num))
                     {
                         strTemp += num.ToString();
                         try
@@ -116,7 +115,7 @@ namespace PassWordManager
                 else if (DataCharStart.Equals(num))
                 {
                     i = -1;
-                    while (!KEYCharEnd.Equals(num))
+                    while (!DataCharEnd.Equals(num))
                     {
                         strTemp += num.ToString();
                         try
@@ -265,7 +264,7 @@ namespace PassWordManager
                         {
                             nums[i] = (char)(GetNumZh(i) + i2.KEY[i - 1]);
                         }
-                        nums[length + 1] = (char)(GetNumZh(length + 1) + DATASSCharEnd);
+                        nums[length + 1] = (char)(GetNumZh(length + 1) + KEYCharEnd);
                         nums[length + 2] = (char)(GetNum(length + 2) - NumEnd);
                         try
                         {
